@@ -160,13 +160,14 @@ namespace RosevineNote
         }
 
         /// <summary>
-        /// A value runs from just after its key up to the next '[' or the end of the line. Example:
-        /// in "[$NV_RVN_INDEX$]7[$NV_RVN_ABBREVIATION$]..." the INDEX value is "7".
+        /// A value runs from just after its key up to the next marker, "[$NV_RVN_", or the end of
+        /// the line, so a '[' inside a value is kept. Example: in
+        /// "[$NV_RVN_INDEX$]7[$NV_RVN_ABBREVIATION$]..." the INDEX value is "7".
         /// </summary>
         private static string ExtractValue(string line, string key)
         {
             int startIndex = line.IndexOf(key) + key.Length;
-            int endIndex = line.IndexOf("[", startIndex);
+            int endIndex = line.IndexOf("[$NV_RVN_", startIndex);
             endIndex = endIndex == -1 ? line.Length : endIndex;
             return line.Substring(startIndex, endIndex - startIndex);
         }

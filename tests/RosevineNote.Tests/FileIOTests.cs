@@ -18,16 +18,16 @@ namespace RosevineNote.Tests
         }
 
         [Fact]
-        public void ParseLine_ReadsEveryFieldWhateverTheMarkerOrder()
+        public void ParseLine_ReadsEveryFieldWhateverTheMarkerOrderAndKeepsBrackets()
         {
             AbbreviationEntry entry = ParseLine(
-                @"[$NV_RVN_Tag5$]e[$NV_RVN_DES$]first\r\nsecond[$NV_RVN_ABBREVIATION$]CPU[$NV_RVN_Tag1$]a" +
+                @"[$NV_RVN_Tag5$]e[$NV_RVN_DES$]see [RFC 9110]\r\nfor details[$NV_RVN_ABBREVIATION$]CPU[$NV_RVN_Tag1$]a" +
                 @"[$NV_RVN_INDEX$]7[$NV_RVN_Tag2$]b[$NV_RVN_FULLNAME$]Central Processing Unit[$NV_RVN_Tag3$][$NV_RVN_Tag4$]d");
 
             Assert.Equal(7, entry.Index);
             Assert.Equal("CPU", entry.Abbreviation);
             Assert.Equal("Central Processing Unit", entry.FullName);
-            Assert.Equal("first\r\nsecond", entry.Description);
+            Assert.Equal("see [RFC 9110]\r\nfor details", entry.Description);
             Assert.Equal(new[] { "a", "b", "", "d", "e" }, entry.Tags);
         }
 
