@@ -14,7 +14,8 @@ using System.Windows.Threading;
 namespace RosevineNote
 {
     /// <summary>
-    /// Bound in Init_MainWindow_Shortcut. These commands carry no input gestures of their own.
+    /// Bound in Init_MainWindow_Shortcut. Their keys, Ctrl+S and Ctrl+N, are given in the
+    /// Window.InputBindings of MainWindow.xaml.
     /// </summary>
     public static class CustomCommands
     {
