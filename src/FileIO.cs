@@ -37,7 +37,7 @@ namespace RosevineNote
             }
             catch (Exception ex)
             {
-                MessageBox.Show("Fail Save File :", ex.ToString());
+                MessageBox.Show(ex.ToString(), "Fail Save File :");
                 return false;
             }
         }
@@ -71,7 +71,7 @@ namespace RosevineNote
                 }
                 catch (Exception ex)
                 {
-                    MessageBox.Show("Fail Save File :", ex.ToString());
+                    MessageBox.Show(ex.ToString(), "Fail Save File :");
                     return false;
                 }
             }
