@@ -139,7 +139,7 @@ namespace RosevineNote
         /// <summary>
         /// Each field is found by searching for its marker, so marker order within the line does
         /// not affect reading. Index must parse as an int, otherwise int.Parse throws. Escaped \r\n
-        /// in the description is turned back into real line breaks.
+        /// and \t in the description are turned back into real line breaks and tabs.
         /// </summary>
         private static AbbreviationEntry ParseLine(string line)
         {
@@ -147,7 +147,7 @@ namespace RosevineNote
             entry.Index = int.Parse(ExtractValue(line, "[$NV_RVN_INDEX$]"));
             entry.Abbreviation = ExtractValue(line, "[$NV_RVN_ABBREVIATION$]");
             entry.FullName = ExtractValue(line, "[$NV_RVN_FULLNAME$]");
-            entry.Description = ExtractValue(line, "[$NV_RVN_DES$]").Replace(@"\r\n", "\r\n");
+            entry.Description = ExtractValue(line, "[$NV_RVN_DES$]").Replace(@"\r\n", "\r\n").Replace(@"\t", "\t");
             entry.Tags = new string[]
             {
                 ExtractValue(line, "[$NV_RVN_Tag1$]"),
